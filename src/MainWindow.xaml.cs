@@ -333,6 +333,9 @@ namespace PelsaRio
             Functions.RichtxtboxInput("", nevprompt);
             Functions.RichtxtboxInput("", desc);
             Functions.RichtxtboxInput("", cus1_text);
+            Functions.RichtxtboxInput("", cus2_text);
+            Functions.RichtxtboxInput("", cus3_text);
+            Functions.RichtxtboxInput("", cus4_text);
 
             cus1_head.Text = "";
             cus2_head.Text = "";
