@@ -30,11 +30,9 @@ namespace Panuon.UI.Silver
             notice.Topmost = true;
             notice.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(seconds) };
-            timer.Tick += (sender, e) =>
-            {
-                timer.Stop();
-                notice.Close();
-            };
+            // Closing stops the timer, so a notice the user closed first is not closed again.
+            notice.Closed += (sender, e) => timer.Stop();
+            timer.Tick += (sender, e) => notice.Close();
             notice.Show();
             timer.Start();
         }
