@@ -58,29 +58,28 @@ namespace PelsaRio
             if (!File.Exists(fileName))
                 return null;
             // Image.FromStream needs this stream to stay open while the image is used, so it is
-            // closed only after the JPEG copy is saved.
-            FileStream image_stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-
+            // closed only after the JPEG copy is saved. Both are released even when decoding or
+            // saving throws, so the file is not left locked.
+            using (FileStream image_stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             //该方法返回为图像
-            System.Drawing.Image image = System.Drawing.Image.FromStream(image_stream);
+            using (System.Drawing.Image image = System.Drawing.Image.FromStream(image_stream))
+            {
+                MemoryStream ms = new MemoryStream();
+                //将图像保存为流
+                image.Save(ms, ImageFormat.Jpeg);
+                // Rewind after saving, or BitmapImage would start reading at the end of the stream.
+                ms.Position = 0;
 
-            MemoryStream ms = new MemoryStream();
-            //将图像保存为流
-            image.Save(ms, ImageFormat.Jpeg);
-            // Rewind after saving, or BitmapImage would start reading at the end of the stream.
-            ms.Position = 0;
+                BitmapImage bitmapImage = new BitmapImage();
 
-            BitmapImage bitmapImage = new BitmapImage();
-
-            bitmapImage.BeginInit();
-            bitmapImage.StreamSource = ms;
-            //关键:设置图像为立即加载
-            bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
-            bitmapImage.EndInit();
-            bitmapImage.Freeze();
-            image_stream.Close();
-            image_stream.Dispose();
-            return bitmapImage;
+                bitmapImage.BeginInit();
+                bitmapImage.StreamSource = ms;
+                //关键:设置图像为立即加载
+                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                bitmapImage.EndInit();
+                bitmapImage.Freeze();
+                return bitmapImage;
+            }
         }
 
     }

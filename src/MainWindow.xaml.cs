@@ -182,6 +182,13 @@ namespace PelsaRio
             //保存难点在于 类似XML一样，数据的保存要清晰而规律
             string symbol = @"[\\/*:?""<>|]";
             string title = System.Text.RegularExpressions.Regex.Replace(this.title.Text, symbol, "");
+            // A title left empty, or made only of spaces and dots, would name the Notes folder
+            // itself, so nothing is written.
+            if (title.Trim(' ', '.') == "")
+            {
+                Functions.Message("请先填写模板标题。", "保存失败", "w", this);
+                return;
+            }
             // An existing folder asks before overwriting. Answering No writes nothing.
             if (Directory.Exists(Functions.subPath + "/Notes//" + title + "/"))
             {
@@ -293,7 +300,8 @@ namespace PelsaRio
                 }
                 Notice.Show("保存成功", "完成", 2, MessageBoxIcon.Success);
             }
-            // The list refreshes after every path, including when the user answers No.
+            // The list refreshes after every path past the title check, including when the user
+            // answers No.
             RefreshTemplateList();
         }
 
@@ -326,6 +334,10 @@ namespace PelsaRio
         {
             Pic1.Source = DefaultImage;
             Pic2.Source = DefaultImage;
+            // UnselectAll below raises no SelectionChanged when nothing is selected, so the
+            // pending pictures are cleared here too.
+            picpath1 = null;
+            picpath2 = null;
 
             // Saving without changing this title creates a folder named by this text.
             title.Text = "这是一个未命名的新模板···";
@@ -375,24 +387,21 @@ namespace PelsaRio
 
         }
         /// <summary>
-        /// When the list is empty, nothing is written and the file keeps its previous tags.
-        /// Removing the only remaining tag is therefore undone by the following ReadTags.
+        /// An empty list is written too, so removing the only remaining tag is not undone by the
+        /// following ReadTags.
         /// </summary>
         public void SaveTags()
         {
-            if (!TagsCombox.Items.IsEmpty)
+            XmlTextWriter xmlWriter = new XmlTextWriter(Functions.subPath + @"/CustomTags.xml", System.Text.Encoding.UTF8);
+            xmlWriter.Formatting = Formatting.Indented;
+            xmlWriter.WriteStartDocument();
+            xmlWriter.WriteStartElement("CustomTags");
+            foreach (var value in TagsCombox.Items)
             {
-                XmlTextWriter xmlWriter = new XmlTextWriter(Functions.subPath + @"/CustomTags.xml", System.Text.Encoding.UTF8);
-                xmlWriter.Formatting = Formatting.Indented;
-                xmlWriter.WriteStartDocument();
-                xmlWriter.WriteStartElement("CustomTags");
-                foreach (var value in TagsCombox.Items)
-                {
-                    xmlWriter.WriteElementString("Tags", value.ToString());
-                }
-                xmlWriter.WriteEndElement();
-                xmlWriter.Close();
+                xmlWriter.WriteElementString("Tags", value.ToString());
             }
+            xmlWriter.WriteEndElement();
+            xmlWriter.Close();
 
 
         }
@@ -656,6 +665,12 @@ namespace PelsaRio
             //保存难点在于 类似XML一样，数据的保存要清晰而规律
             string symbol = @"[\\/*:?""<>|]";
             string title = System.Text.RegularExpressions.Regex.Replace(this.Lo_Title.Text, symbol, "");
+            // As in Save, such a title would name the LoRa folder itself.
+            if (title.Trim(' ', '.') == "")
+            {
+                Functions.Message("请先填写模板标题。", "保存失败", "w", this);
+                return;
+            }
             if (Directory.Exists(Functions.subPath + "/LoRa//" + title + "/"))
             {
                 MessageBoxResult messageBoxResult = MessageBoxX.Show("模板 <" + title + "> 已存在，是否覆盖参数?", "覆盖数据", this, MessageBoxButton.YesNo);
@@ -761,7 +776,8 @@ namespace PelsaRio
                 }
                 Notice.Show("保存成功(LoRa)", "完成", 2, MessageBoxIcon.Success);
             }
-            // The list refreshes after every path, including when the user answers No.
+            // The list refreshes after every path past the title check, including when the user
+            // answers No.
             RefreshLoList();
         }
 
@@ -843,14 +859,17 @@ namespace PelsaRio
             }
         }
         /// <summary>
-        /// Clearing EMBPath and LoRaPath keeps attachments of the previous entry out of a new one.
-        /// The labels are reset to match.
+        /// Clearing the picture paths, EMBPath and LoRaPath keeps pictures and attachments of the
+        /// previous entry out of a new one. The pictures and labels are reset to match.
         /// </summary>
         private void Lo_Create(object sender, RoutedEventArgs e)
         {
             Lo_Pic1.Source = DefaultImage;
             Lo_Pic2.Source = DefaultImage;
             Lo_Pic3.Source = DefaultImage;
+            LoPicPath1 = null;
+            LoPicPath2 = null;
+            LoPicPath3 = null;
 
             Lo_Title.Text = "这是一个未命名的新LoRa模板···";
             Functions.RichtxtboxInput("", Lo_Trigger);

@@ -38,21 +38,18 @@ namespace PelsaRio
         }
         public void SaveTags()
         {
-            // An empty list is never written, so the file keeps its previous contents.
-            if (!TagsCombox.Items.IsEmpty)
-            {
-                XmlTextWriter writer = new XmlTextWriter(Functions.subPath + "/CustomTags.xml", Encoding.UTF8);
-                writer.Formatting = Formatting.Indented;
-                writer.WriteStartDocument();
+            // An empty list is written too, so removing the last tag is not undone by ReadTags.
+            XmlTextWriter writer = new XmlTextWriter(Functions.subPath + "/CustomTags.xml", Encoding.UTF8);
+            writer.Formatting = Formatting.Indented;
+            writer.WriteStartDocument();
 
-                writer.WriteStartElement("CustomTags");
-                foreach (var tags in TagsCombox.Items)
-                {
-                    writer.WriteElementString("Tags", tags.ToString());
-                }
-                writer.WriteEndElement();
-                writer.Close();
+            writer.WriteStartElement("CustomTags");
+            foreach (var tags in TagsCombox.Items)
+            {
+                writer.WriteElementString("Tags", tags.ToString());
             }
+            writer.WriteEndElement();
+            writer.Close();
         }
         public void ReadTags()
         {
