@@ -1,6 +1,4 @@
 using Panuon.UI.Silver;
-using System.CodeDom.Compiler;
-using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows;

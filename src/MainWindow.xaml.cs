@@ -181,7 +181,7 @@ namespace PelsaRio
         {
             //保存难点在于 类似XML一样，数据的保存要清晰而规律
             string symbol = @"[\\/*:?""<>|]";
-            string title = System.Text.RegularExpressions.Regex.Replace(this.title.Text, symbol, "");
+            string title = Regex.Replace(this.title.Text, symbol, "");
             // A title left empty, or made only of spaces and dots, would name the Notes folder
             // itself, so nothing is written.
             if (title.Trim(' ', '.') == "")
@@ -664,7 +664,7 @@ namespace PelsaRio
         {
             //保存难点在于 类似XML一样，数据的保存要清晰而规律
             string symbol = @"[\\/*:?""<>|]";
-            string title = System.Text.RegularExpressions.Regex.Replace(this.Lo_Title.Text, symbol, "");
+            string title = Regex.Replace(this.Lo_Title.Text, symbol, "");
             // As in Save, such a title would name the LoRa folder itself.
             if (title.Trim(' ', '.') == "")
             {
