@@ -94,8 +94,7 @@ namespace PelsaRio
             fileDialog.Filter = "图片文件(*.png)|*.png*";
             if (fileDialog.ShowDialog() == true)
             {
-                FileInfo fileInfo = new FileInfo(fileDialog.FileName);
-                Pic1.Source = new BitmapImage(new Uri(fileInfo.FullName));
+                Pic1.Source = new BitmapImage(new Uri(fileDialog.FileName));
                 picpath1 = fileDialog.FileName;
             }
         }
@@ -106,8 +105,7 @@ namespace PelsaRio
             fileDialog.Filter = "图片文件(*.png)|*.png*";
             if (fileDialog.ShowDialog() == true)
             {
-                FileInfo fileInfo = new FileInfo(fileDialog.FileName);
-                Pic2.Source = new BitmapImage(new Uri(fileInfo.FullName));
+                Pic2.Source = new BitmapImage(new Uri(fileDialog.FileName));
                 picpath2 = fileDialog.FileName;
             }
         }
@@ -626,8 +624,7 @@ namespace PelsaRio
             fileDialog.Filter = "图片文件(*.png)|*.png*";
             if (fileDialog.ShowDialog() == true)
             {
-                FileInfo fileInfo = new FileInfo(fileDialog.FileName);
-                Lo_Pic1.Source = new BitmapImage(new Uri(fileInfo.FullName));
+                Lo_Pic1.Source = new BitmapImage(new Uri(fileDialog.FileName));
                 LoPicPath1 = fileDialog.FileName;
             }
         }
@@ -638,8 +635,7 @@ namespace PelsaRio
             fileDialog.Filter = "图片文件(*.png)|*.png*";
             if (fileDialog.ShowDialog() == true)
             {
-                FileInfo fileInfo = new FileInfo(fileDialog.FileName);
-                Lo_Pic2.Source = new BitmapImage(new Uri(fileInfo.FullName));
+                Lo_Pic2.Source = new BitmapImage(new Uri(fileDialog.FileName));
                 LoPicPath2 = fileDialog.FileName;
             }
         }
@@ -650,8 +646,7 @@ namespace PelsaRio
             fileDialog.Filter = "图片文件(*.png)|*.png*";
             if (fileDialog.ShowDialog() == true)
             {
-                FileInfo fileInfo = new FileInfo(fileDialog.FileName);
-                Lo_Pic3.Source = new BitmapImage(new Uri(fileInfo.FullName));
+                Lo_Pic3.Source = new BitmapImage(new Uri(fileDialog.FileName));
                 LoPicPath3 = fileDialog.FileName;
             }
         }
@@ -818,7 +813,6 @@ namespace PelsaRio
             fileDialog.Filter = "LoRa文件(*.pt;*.safetensors)|*.pt;*.safetensors";
             if (fileDialog.ShowDialog() == true)
             {
-                FileInfo fileInfo = new FileInfo(fileDialog.FileName);
                 LoRaPath = fileDialog.FileName;
                 Lo_LoRa.Content = "\xF15B" + " 已嵌入 LoRa 源文件";
             }
@@ -834,7 +828,6 @@ namespace PelsaRio
             fileDialog.Filter = "EMB文件(*.pt)|*.pt";
             if (fileDialog.ShowDialog() == true)
             {
-                FileInfo fileInfo = new FileInfo(fileDialog.FileName);
                 EMBPath = fileDialog.FileName;
                 Lo_EMB.Content = "\xF15B" + " 已嵌入 EMB 源文件";
             }
