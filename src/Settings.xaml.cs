@@ -66,8 +66,8 @@ namespace PelsaRio
             List<string> tempList = new List<string>();
             XmlDocument xmldocument = new XmlDocument();
             xmldocument.Load(Functions.subPath + "/CustomTags.xml");
-            XmlNodeList FormNode = xmldocument.GetElementsByTagName("Tags");
-            foreach (XmlNode node in FormNode)
+            XmlNodeList nodelist = xmldocument.GetElementsByTagName("Tags");
+            foreach (XmlNode node in nodelist)
             {
                 tempList.Add(node.InnerText);
             }
