@@ -17,15 +17,15 @@ namespace PelsaRio
         public static string subPath;
 
         /// <summary>
-        /// Does nothing until the window is loaded. Logo "i", "e", "s" or "w" picks the icon; any
-        /// other value keeps the default.
+        /// Does nothing until the window is loaded. An icon of "i", "e", "s" or "w" picks the box's
+        /// icon; any other value keeps the default.
         /// </summary>
-        public static void Message(string message, string title, string Logo, WindowX w)
+        public static void Message(string message, string title, string icon, WindowX w)
         {
             if (w.IsLoaded)
             {
                 Panuon.UI.Silver.Core.MessageBoxXConfigurations config = new Panuon.UI.Silver.Core.MessageBoxXConfigurations();
-                switch (Logo)
+                switch (icon)
                 {
                     case "i"  : config.MessageBoxIcon = Panuon.UI.Silver.MessageBoxIcon.Info   ; break;
                     case "e"  : config.MessageBoxIcon = Panuon.UI.Silver.MessageBoxIcon.Error  ; break;
